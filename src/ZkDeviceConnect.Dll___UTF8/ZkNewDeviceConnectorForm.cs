@@ -236,6 +236,31 @@ namespace ZkNewDeviceConnectorForm
 
             return result;
         }
+        public override bool ConnectEthernet()
+        {
+            bool connection = ConnectEthernetWithoutRelease();
+            if (connection)
+            {
+                ReleaseMovimentsOnBuffer();
+            }
+            return connection;
+        }
+        public override bool Disconnect()
+        {
+            try
+            {
+                axCZKEM1.Disconnect();
+                _connected = false;
+                return true;
+            }
+            catch
+            {
+                _lastError = LastError.ErrorGeneralConnection;
+                _lastErrorString = GetStringFromLastError();
+                ErrorConnectingDevice(this, new DeviceConnErrorEventArgs(_idDevice, _name, _ip, DateTime.Now, _lastErrorString));
+                return false;
+            }
+        }
         public bool CheckConnect()
         {
             bool result = false;
@@ -458,7 +483,7 @@ namespace ZkNewDeviceConnectorForm
                     DataTable fingerList = base.GenerateFingerTable();
                     string dwTmpData = string.Empty;
                     int dwTmpLen = -1;
-                    for (int iFingerIndex = 0; iFingerIndex < 9; iFingerIndex++)
+                    for (int iFingerIndex = 0; iFingerIndex < 10; iFingerIndex++)
                     {
                         if (axCZKEM1.GetUserTmpStr(_machineNumber, dwEnrollNumber, iFingerIndex, ref dwTmpData, ref dwTmpLen))
                             fingerList.Rows.Add(new object[] { iFingerIndex, dwTmpData, dwTmpLen });
