@@ -241,6 +241,13 @@ namespace ZkNewDeviceConnectorForm
             bool connection = ConnectEthernetWithoutRelease();
             if (connection)
             {
+                axCZKEM1.OnVerify += axCZKEM1_OnVerify;
+                axCZKEM1.OnAttTransaction += axCZKEM1_OnAttTransaction;
+                axCZKEM1.OnAttTransactionEx += axCZKEM1_OnAttTransactionEx;
+                axCZKEM1.OnFingerFeature += axCZKEM1_OnFingerFeature;
+                axCZKEM1.OnEnrollFinger += axCZKEM1_OnEnrollFinger;
+                axCZKEM1.OnHIDNum += axCZKEM1_OnHIDNum;
+                axCZKEM1.RegEvent(_machineNumber, 65535);
                 ReleaseMovimentsOnBuffer();
             }
             return connection;
@@ -249,6 +256,12 @@ namespace ZkNewDeviceConnectorForm
         {
             try
             {
+                axCZKEM1.OnVerify -= axCZKEM1_OnVerify;
+                axCZKEM1.OnAttTransaction -= axCZKEM1_OnAttTransaction;
+                axCZKEM1.OnAttTransactionEx -= axCZKEM1_OnAttTransactionEx;
+                axCZKEM1.OnFingerFeature -= axCZKEM1_OnFingerFeature;
+                axCZKEM1.OnEnrollFinger -= axCZKEM1_OnEnrollFinger;
+                axCZKEM1.OnHIDNum -= axCZKEM1_OnHIDNum;
                 axCZKEM1.Disconnect();
                 _connected = false;
                 return true;
