@@ -90,11 +90,6 @@ namespace zkemkeeper
             get { return DateTime.Now + ClockOffset; }
         }
 
-        public bool Enrolling
-        {
-            get { return _enrollUser.HasValue; }
-        }
-
         internal void StartEnroll(int user, int finger)
         {
             _enrollUser = user;
