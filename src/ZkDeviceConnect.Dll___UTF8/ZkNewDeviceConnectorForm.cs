@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Data;
+using System.Globalization;
 using System.Windows.Forms;
 using DeviceConnections;
 using System.Threading;
@@ -355,6 +356,10 @@ namespace ZkNewDeviceConnectorForm
         {
             try
             {
+                if (byPeriod)
+                {
+                    return axCZKEM1.DeleteAttlogBetweenByTime(_machineNumber, startDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture), endDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
+                }
                 return axCZKEM1.ClearGLog(_machineNumber);
             }
             catch
@@ -667,7 +672,7 @@ namespace ZkNewDeviceConnectorForm
                 if (sucesso)
                 {
                     axCZKEM1.GetLastError(ref idwErrorCode);
-                    while (idwErrorCode != 0)
+                    while (idwErrorCode > 0)
                     {
                         int dwEnrollNumber = -1;
                         int dwVerifyMode = -1;
@@ -875,7 +880,7 @@ namespace ZkNewDeviceConnectorForm
         {
             try
             {
-                return axCZKEM1.SetUserGroup(_machineNumber, enrollNumber, 1);
+                return axCZKEM1.SetUserGroup(_machineNumber, enrollNumber, userGroup);
             }
             catch
             {
@@ -1030,7 +1035,7 @@ namespace ZkNewDeviceConnectorForm
 
                     axCZKEM1.ReadAllTemplate(_machineNumber);
                     axCZKEM1.GetLastError(ref error);
-                    while (error != 0)
+                    while (error > 0)
                     {
                         int enrollNumber = -1;
                         string dwName = string.Empty;

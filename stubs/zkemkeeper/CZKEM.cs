@@ -3,6 +3,7 @@
 // GetLastError: 1 after a call that succeeded, 0 when what was asked for is not there, -1 when not connected.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace zkemkeeper
@@ -400,6 +401,16 @@ namespace zkemkeeper
             _terminal.Log.Clear();
             return Answer(true);
         }
+
+        // Deletes the records from sTime1 to sTime2 ("yyyy-MM-dd HH:mm:ss"), both included.
+        public bool DeleteAttlogBetweenByTime(int dwMachineNumber, string sTime1, string sTime2)
+        {
+            if (Offline()) return false;
+            DateTime from = DateTime.ParseExact(sTime1, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            DateTime to = DateTime.ParseExact(sTime2, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            _terminal.Log.RemoveAll(record => record.Time >= from && record.Time <= to);
+            return Answer(true);
+        }
         #endregion
 
         #region Access time zones
@@ -454,6 +465,7 @@ namespace zkemkeeper
 
         private bool Offline()
         {
+            if (_terminal != null && _terminal.LinkDrops()) Disconnect();
             if (_terminal != null) return false;
             _lastError = NotConnected;
             return true;

@@ -53,6 +53,8 @@ namespace zkemkeeper
         public int Refreshes;
         public int DoorUnlockDelay;
         public TimeSpan ClockOffset;
+        // When set, the network link drops after that many more calls to the terminal, as a pulled cable would.
+        public int? CallsBeforeLinkDrops;
 
         internal readonly List<CZKEM> Connected = new List<CZKEM>();
         internal readonly List<Action<CZKEM>> RealTimeBuffer = new List<Action<CZKEM>>();
@@ -88,6 +90,11 @@ namespace zkemkeeper
         public DateTime Clock
         {
             get { return DateTime.Now + ClockOffset; }
+        }
+
+        internal bool LinkDrops()
+        {
+            return CallsBeforeLinkDrops.HasValue && CallsBeforeLinkDrops-- <= 0;
         }
 
         internal void StartEnroll(int user, int finger)

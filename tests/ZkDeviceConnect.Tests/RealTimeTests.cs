@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Threading.Tasks;
 using Axzkemkeeper;
 using DeviceConnections;
 using Xunit;
+using zkemkeeper;
 
 namespace ZkDeviceConnect.Tests
 {
@@ -102,7 +104,14 @@ namespace ZkDeviceConnect.Tests
             DataTable newRecords = connector.GetNewRecords();
             Assert.Equal(4, newRecords.Rows.Count);
             Assert.Equal(new[] { NotSupported }, Errors);
-            Assert.True(connector.ClearLog(false, DateTime.Today, DateTime.Today));
+            Terminal.Log.Add(new AttendanceRecord { EnrollNumber = 1, Time = DateTime.Today.AddDays(-1) });
+            Assert.True(connector.ClearLog(true, DateTime.Today, DateTime.Today.AddDays(1)));
+            Terminal.CallsBeforeLinkDrops = 3;
+            var read = Task.Run(() => connector.GetGeneralLogData(false, DateTime.Today, DateTime.Today));
+            Assert.True(read.Wait(10000), "the read hangs when the link drops");
+            Assert.Equal(new[] { DateTime.Today.AddDays(-1) }, read.Result.Rows.Cast<DataRow>().Select(r => (DateTime)r["Date"]));
+            Terminal.CallsBeforeLinkDrops = null;
+            Assert.True(connector.ConnectEthernet() && connector.ClearLog(false, DateTime.Today, DateTime.Today));
             Assert.Equal(0, connector.GetGeneralLogData(false, DateTime.Today, DateTime.Today).Rows.Count);
         }
 
