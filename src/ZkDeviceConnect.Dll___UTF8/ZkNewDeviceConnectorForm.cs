@@ -102,7 +102,7 @@ namespace ZkNewDeviceConnectorForm
         }
         void axCZKEM1_OnHIDNum(int iCardNumber)
         {
-            RFIDCardVerify(this, new RFIDCardVerifyEventArgs(_idDevice, _name, _ip, Convert.ToUInt32(iCardNumber)));
+            RFIDCardVerify(this, new RFIDCardVerifyEventArgs(_idDevice, _name, _ip, unchecked((uint)iCardNumber)));
         }
         void axCZKEM1_OnAlarm(int iAlarmType, int iEnrollNumber, int iVerified)
         {
@@ -194,7 +194,7 @@ namespace ZkNewDeviceConnectorForm
         }
         public void CtrlBioComm_OnHIDNum(object sender, Axzkemkeeper._IZKEMEvents_OnHIDNumEvent e)
         {
-            RFIDCardVerify(this, new RFIDCardVerifyEventArgs(_idDevice, _name, _ip, Convert.ToUInt32(e.cardNumber)));
+            RFIDCardVerify(this, new RFIDCardVerifyEventArgs(_idDevice, _name, _ip, unchecked((uint)e.cardNumber)));
         }
         public void CtrlBioComm_OnKeyPress(object sender, Axzkemkeeper._IZKEMEvents_OnKeyPressEvent e)
         {
@@ -848,7 +848,7 @@ namespace ZkNewDeviceConnectorForm
             {
                 base.GetZKListFormatedString(lstTZ);
 
-                axCZKEM1.SetUserTZStr(_machineNumber, enrollNumber, base.GetZKListFormatedString(lstTZ));
+                if (!axCZKEM1.SetUserTZStr(_machineNumber, enrollNumber, base.GetZKListFormatedString(lstTZ))) return false;
             }
             catch
             {
@@ -931,7 +931,7 @@ namespace ZkNewDeviceConnectorForm
             {
                 for (int i = 0; i < times.Length; i++)
                 {
-                    axCZKEM1.SetTZInfo(_machineNumber, basicAdrr + i, times[i]);
+                    if (!axCZKEM1.SetTZInfo(_machineNumber, basicAdrr + i, times[i])) return false;
                 }
             }
             catch

@@ -129,11 +129,11 @@ namespace zkemkeeper
             Identify(EnabledUser(u => u.Templates.Values.Any(t => t.Template == template)), 1);
         }
 
-        // Someone holds a card to the reader.
-        public void ShowCard(int cardNumber)
+        // Someone holds a card to the reader; the SDK hands its 32-bit number on as an int.
+        public void ShowCard(uint cardNumber)
         {
             if (!Enabled) return;
-            Raise(c => c.RaiseHIDNum(cardNumber));
+            Raise(c => c.RaiseHIDNum(unchecked((int)cardNumber)));
             Identify(EnabledUser(u => u.Card == cardNumber.ToString()), 2);
         }
 

@@ -16,7 +16,7 @@ namespace ZkDeviceConnect.Tests
         public void Attendance_is_reported_live_by_finger_and_card()
         {
             var connector = Connected();
-            connector.SetUserInfo(1, "Ana", "", 0, true, "1001");
+            connector.SetUserInfo(1, "Ana", "", 0, true, "3000000000");
             connector.SetEnrollData(1, 0, 0, "TPL-1", 0);
             var verified = new List<DeviceConnVerifyEventArgs>();
             var notVerified = new List<DeviceConnNotVerifyEventArgs>();
@@ -33,8 +33,8 @@ namespace ZkDeviceConnect.Tests
 
             Terminal.PutFinger("TPL-UNKNOWN", 60);
             Assert.Single(notVerified);
-            Terminal.ShowCard(1001);
-            Assert.Equal(new uint[] { 1001 }, cards);
+            Terminal.ShowCard(3000000000);
+            Assert.Equal(new uint[] { 3000000000 }, cards);
             Assert.Equal(2, verified.Last().VerifyMethod);
 
             connector.EnableUser(1, false);
@@ -137,11 +137,11 @@ namespace ZkDeviceConnect.Tests
 
             connector.CtrlBioComm_OnVerify(this, new _IZKEMEvents_OnVerifyEvent { userID = 12 });
             connector.CtrlBioComm_OnVerify(this, new _IZKEMEvents_OnVerifyEvent { userID = -1 });
-            connector.CtrlBioComm_OnHIDNum(this, new _IZKEMEvents_OnHIDNumEvent { cardNumber = 1001 });
+            connector.CtrlBioComm_OnHIDNum(this, new _IZKEMEvents_OnHIDNumEvent { cardNumber = unchecked((int)3000000000) });
             connector.CtrlBioComm_OnFingerFeature(this, new _IZKEMEvents_OnFingerFeatureEvent { score = 55 });
             connector.CtrlBioComm_OnConnected(this, EventArgs.Empty);
             connector.CtrlBioComm_OnDisConnected(this, EventArgs.Empty);
-            Assert.Equal(new[] { "not verified", "card 1001", "score 55", "connected 7", "disconnected 7" }, calls);
+            Assert.Equal(new[] { "not verified", "card 3000000000", "score 55", "connected 7", "disconnected 7" }, calls);
 
             foreach (int result in new[] { 0, 4, 5, 6, 9 })
             {
