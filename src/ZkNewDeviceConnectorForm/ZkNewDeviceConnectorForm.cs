@@ -65,13 +65,11 @@ namespace ZkNewDeviceConnectorForm
         {
             FingerOnDevice(this, new FingerEventArgs(_idDevice, _name, _ip, iScore));
         }
-        void axCZKEM1_OnEnrollFinger(int sEnrollNumber, int iFingerIndex, int iActionResult, int iTemplateLength)
+        void axCZKEM1_OnEnrollFinger(int iEnrollNumber, int iFingerIndex, int iActionResult, int iTemplateLength)
         {
             string message = string.Empty;
 
-            int actionResult = iActionResult;
-
-            switch (actionResult)
+            switch (iActionResult)
             {
                 case 0:
                     message = "Impressão digital adicionada com sucesso!";
@@ -89,10 +87,10 @@ namespace ZkNewDeviceConnectorForm
                     message = "Operação cancelada no dispositivo.";
                     break;
                 default:
-                    message = "Impossível identificar resultado -- " + message.ToString(); break;
+                    message = "Impossível identificar resultado -- " + message; break;
             }
 
-            EnrollFingerDevice(this, new EnrollFingerEventArgs(_idDevice, _name, _ip, Convert.ToInt32(sEnrollNumber), iFingerIndex, iTemplateLength, message.ToString(), DateTime.Now, iActionResult, string.Empty));
+            EnrollFingerDevice(this, new EnrollFingerEventArgs(_idDevice, _name, _ip, iEnrollNumber, iFingerIndex, iTemplateLength, message, DateTime.Now, iActionResult, string.Empty));
         }
         void axCZKEM1_OnDeleteTemplate(int iEnrollNumber, int iFingerIndex)
         {
@@ -181,9 +179,9 @@ namespace ZkNewDeviceConnectorForm
                     message = "Operação cancelada no dispositivo.";
                     break;
                 default:
-                    message = "Impossível identificar resultado -- " + message.ToString(); break;
+                    message = "Impossível identificar resultado -- " + message; break;
             }
-            EnrollFingerDevice(this, new EnrollFingerEventArgs(_idDevice, _name, _ip, e.enrollNumber, e.fingerIndex, e.templateLength, message.ToString(), DateTime.Now, e.actionResult,string.Empty));
+            EnrollFingerDevice(this, new EnrollFingerEventArgs(_idDevice, _name, _ip, e.enrollNumber, e.fingerIndex, e.templateLength, message, DateTime.Now, e.actionResult,string.Empty));
         }
         public void CtrlBioComm_OnFinger(object sender, EventArgs e)
         {
@@ -396,10 +394,10 @@ namespace ZkNewDeviceConnectorForm
                 {
                     TimeZoneInfo serverTZ = TimeZoneInfo.Local;
 
-                    TimeSpan serverUTFZoffset = serverTZ.BaseUtcOffset;
+                    TimeSpan serverUtcOffset = serverTZ.BaseUtcOffset;
                     DateTime date = DateTime.Now;
                     DateTime dateTime = new DateTime(date.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
-                    dateTime = dateTime.AddHours((timeZoneGMT - serverUTFZoffset.Hours));
+                    dateTime = dateTime.AddHours((timeZoneGMT - serverUtcOffset.Hours));
                     return axCZKEM1.SetDeviceTime2(_machineNumber, dateTime.Year, dateTime.Month, dateTime.Day, dateTime.Hour, dateTime.Minute, dateTime.Second);
                 }
 
@@ -846,8 +844,6 @@ namespace ZkNewDeviceConnectorForm
 
             try
             {
-                base.GetZKListFormatedString(lstTZ);
-
                 if (!axCZKEM1.SetUserTZStr(_machineNumber, enrollNumber, base.GetZKListFormatedString(lstTZ))) return false;
             }
             catch
